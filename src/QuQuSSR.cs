@@ -58,7 +58,7 @@ namespace QuQuSSR
         }
     }
     [HarmonyPatch(typeof(ItemDomain), "SetCricketRecord")]
-    public static class QuQuSSR_SetWinsCount_Patch
+    public static class QuQuSSR_SetCricketRecord_Patch
     {
         public static void Postfix(DataContext context, int itemId, bool win, int enemyItemId)
         {
