@@ -67,7 +67,7 @@ namespace QuQuSSR
                 Character taiwu = DomainManager.Taiwu.GetTaiwu();
                 Cricket newCricket = null;
                 // Each row lists the part offsets available at one grade, indexed by grade 0 to 6.
-                int[][] cricketTypeArray = new int[][]
+                int[][] gradePartOffsets = new int[][]
                 {
                     new int[] { 1, 2, 3 }, //白(3颗)0
                     new int[] { 4, 5, 6 }, //赤(3颗)1
@@ -78,7 +78,7 @@ namespace QuQuSSR
                     new int[] { 17, 18 }, //神(2颗)6
                 };
                 // Each row lists candidate colour ids for a form change. One is picked at random.
-                int[][] finalLajiCricketArray = new int[][]
+                int[][] formColorIds = new int[][]
                 {
                     new int[] { 3, 5, 8, 17, 19 }, //混沌再生蛐对应部位
                     new int[] { 9, 10, 21 }, //宝器孑烂蛐对应部位
@@ -88,245 +88,245 @@ namespace QuQuSSR
                     new int[] { 11, 14, 18 }, //武魂孑烂蛐对应部位
                 };
                 // Nothing happens unless both the winner and the opponent resolve to crickets.
-                if (DomainManager.Item.TryGetElement_Crickets(itemId, out var aft) && DomainManager.Item.TryGetElement_Crickets(enemyItemId, out var ene))
+                if (DomainManager.Item.TryGetElement_Crickets(itemId, out var cricket) && DomainManager.Item.TryGetElement_Crickets(enemyItemId, out var enemy))
                 {
                     // The key is taken before any replacement so the removal below targets the
                     // cricket that fought.
-                    ItemKey rem = aft.GetItemKey();
+                    ItemKey cricketKey = cricket.GetItemKey();
                     try
                     {
-                        // grd is read once from the original cricket, so the evolution checks use
+                        // grade is read once from the original cricket, so the evolution checks use
                         // the grade from before any level-up in this call.
-                        int grd = aft.GetGrade();
-                        if (QuQuSSR.Levelup && grd < 7)
+                        int grade = cricket.GetGrade();
+                        if (QuQuSSR.Levelup && grade < 7)
                         {
                             // Comparable means this cricket's grade is at most two above the
                             // opponent's. Levelup0 must be nonzero: zero throws on the modulo, and
                             // the empty catch then ends the whole handler with no change.
-                            if (aft.GetGrade() - ene.GetGrade() <= 2 && aft.GetWinsCount() % QuQuSSR.Levelup0 == 0)
+                            if (cricket.GetGrade() - enemy.GetGrade() <= 2 && cricket.GetWinsCount() % QuQuSSR.Levelup0 == 0)
                             {
-                                int colNum = aft.GetColorId();
-                                int prtNum = aft.GetPartId();
-                                switch (CricketParts.Instance[colNum].Level)
+                                int colorId = cricket.GetColorId();
+                                int partId = cricket.GetPartId();
+                                switch (CricketParts.Instance[colorId].Level)
                                 {
                                     case 0:
                                         // Each colour level moves within its own six-id band. Any
                                         // colour outside the band is pulled to the band's nearest
                                         // end, not just one step.
-                                        colNum = QuQuSSR.Clamp(colNum + 1, 139, 144); //金进化
+                                        colorId = QuQuSSR.Clamp(colorId + 1, 139, 144); //金进化
                                         break;
                                     case 1:
-                                        colNum = QuQuSSR.Clamp(colNum + 1, 133, 138); //宝进化
+                                        colorId = QuQuSSR.Clamp(colorId + 1, 133, 138); //宝进化
                                         break;
                                     case 2:
-                                        colNum = QuQuSSR.Clamp(colNum + 1, 127, 132); //玉进化
+                                        colorId = QuQuSSR.Clamp(colorId + 1, 127, 132); //玉进化
                                         break;
                                     case 3:
-                                        colNum = QuQuSSR.Clamp(colNum + 1, 121, 126); //珍进化
+                                        colorId = QuQuSSR.Clamp(colorId + 1, 121, 126); //珍进化
                                         break;
                                     case 4:
-                                        colNum = QuQuSSR.Clamp(colNum + 1, 115, 120); //灵进化
+                                        colorId = QuQuSSR.Clamp(colorId + 1, 115, 120); //灵进化
                                         break;
                                     case 5:
-                                        colNum = QuQuSSR.Clamp(colNum + 1, 109, 114); //异进化
+                                        colorId = QuQuSSR.Clamp(colorId + 1, 109, 114); //异进化
                                         break;
                                 }
-                                if (grd < 7)
+                                if (grade < 7)
                                 {
-                                    // pnum is the last entry of this grade's row and is the
+                                    // maxPartOffset is the last entry of this grade's row and is the
                                     // highest part offset allowed at that grade. Grade 4 gives 14.
-                                    int pnum = cricketTypeArray[grd][cricketTypeArray[grd].Length - 1];
-                                    if (prtNum >= 28 && prtNum <= 45)
+                                    int maxPartOffset = gradePartOffsets[grade][gradePartOffsets[grade].Length - 1];
+                                    if (partId >= 28 && partId <= 45)
                                     {
-                                        if (prtNum == 45)
-                                            prtNum = 107;
+                                        if (partId == 45)
+                                            partId = 107;
                                         else
-                                            prtNum = prtNum - 27 + 1 > pnum ? pnum + 27 : prtNum + 1;
+                                            partId = partId - 27 + 1 > maxPartOffset ? maxPartOffset + 27 : partId + 1;
                                     }
-                                    else if (prtNum >= 46 && prtNum <= 63)
+                                    else if (partId >= 46 && partId <= 63)
                                     {
-                                        if (prtNum == 63)
-                                            prtNum = 106;
+                                        if (partId == 63)
+                                            partId = 106;
                                         else
-                                            prtNum = prtNum - 45 + 1 > pnum ? pnum + 45 : prtNum + 1;
+                                            partId = partId - 45 + 1 > maxPartOffset ? maxPartOffset + 45 : partId + 1;
                                     }
-                                    else if (prtNum >= 64 && prtNum <= 81)
+                                    else if (partId >= 64 && partId <= 81)
                                     {
-                                        if (prtNum == 81)
-                                            prtNum = 108;
+                                        if (partId == 81)
+                                            partId = 108;
                                         else
-                                            prtNum = prtNum - 63 + 1 > pnum ? pnum + 63 : prtNum + 1;
+                                            partId = partId - 63 + 1 > maxPartOffset ? maxPartOffset + 63 : partId + 1;
                                     }
-                                    else if (prtNum >= 82 && prtNum <= 105)
+                                    else if (partId >= 82 && partId <= 105)
                                     {
                                         // Parts 82 to 105 repeat in threes. Offset 1 steps up only
                                         // above grade 3, offset 2 only above grade 4, and offset 0
                                         // never moves.
-                                        int checkcount = (prtNum - 81) % 3;
-                                        switch (checkcount)
+                                        int offset = (partId - 81) % 3;
+                                        switch (offset)
                                         {
                                             case 1:
-                                                if (grd > 3)
-                                                    prtNum++;
+                                                if (grade > 3)
+                                                    partId++;
                                                 break;
                                             case 2:
-                                                if (grd > 4)
-                                                    prtNum++;
+                                                if (grade > 4)
+                                                    partId++;
                                                 break;
                                         }
                                     }
                                 }
                                 // A new cricket is made only when colour or part actually changed,
                                 // so a cricket already at its caps keeps its item.
-                                if (colNum != aft.GetColorId() || prtNum != aft.GetPartId())
+                                if (colorId != cricket.GetColorId() || partId != cricket.GetPartId())
                                 {
-                                    ItemKey itm = DomainManager.Item.CreateCricket(context, (short)colNum, (short)prtNum);
-                                    newCricket = DomainManager.Item.GetElement_Crickets(itm.Id);
-                                    newCricket.SetAge(aft.GetAge(), context);
-                                    newCricket.SetBestEnemyColorId(aft.GetBestEnemyColorId(), context);
-                                    newCricket.SetBestEnemyPartId(aft.GetBestEnemyPartId(), context);
-                                    newCricket.SetLossesCount(aft.GetLossesCount(), context);
-                                    newCricket.SetModificationState(aft.GetModificationState(), context);
-                                    newCricket.SetWinsCount(aft.GetWinsCount(), context);
+                                    ItemKey newKey = DomainManager.Item.CreateCricket(context, (short)colorId, (short)partId);
+                                    newCricket = DomainManager.Item.GetElement_Crickets(newKey.Id);
+                                    newCricket.SetAge(cricket.GetAge(), context);
+                                    newCricket.SetBestEnemyColorId(cricket.GetBestEnemyColorId(), context);
+                                    newCricket.SetBestEnemyPartId(cricket.GetBestEnemyPartId(), context);
+                                    newCricket.SetLossesCount(cricket.GetLossesCount(), context);
+                                    newCricket.SetModificationState(cricket.GetModificationState(), context);
+                                    newCricket.SetWinsCount(cricket.GetWinsCount(), context);
                                     // The old cricket is removed before the new one is added. The
                                     // copied age, best enemy, losses, modification state and wins
                                     // keep the record across the swap.
-                                    taiwu.RemoveInventoryItem(context, rem, 1, false, true);
-                                    taiwu.AddInventoryItem(context, itm, 1);
+                                    taiwu.RemoveInventoryItem(context, cricketKey, 1, false, true);
+                                    taiwu.AddInventoryItem(context, newKey, 1);
                                 }
                             }
                         }
                         //进化化形
-                        if (QuQuSSR.Evolution && grd < 8)
+                        if (QuQuSSR.Evolution && grade < 8)
                         {
-                            if (aft.GetGrade() - ene.GetGrade() <= 2 && aft.GetWinsCount() >= QuQuSSR.Evolution0)
+                            if (cricket.GetGrade() - enemy.GetGrade() <= 2 && cricket.GetWinsCount() >= QuQuSSR.Evolution0)
                             {
                                 // This instance is always overwritten by one of the two branches
                                 // below.
-                                Cricket cfm = new Cricket();
+                                Cricket current = new Cricket();
                                 // If the level-up above already replaced the cricket, evolution
                                 // works from that new one and removes it rather than the original,
                                 // which has already left the inventory.
                                 if (newCricket != null)
                                 {
-                                    cfm = newCricket;
+                                    current = newCricket;
                                 }
                                 else
                                 {
-                                    cfm = aft;
+                                    current = cricket;
                                 }
-                                int colNum = cfm.GetColorId();
-                                int prtNum = cfm.GetPartId();
+                                int colorId = current.GetColorId();
+                                int partId = current.GetPartId();
                                 // Wins are read from the original cricket. Any replacement got the
                                 // same count copied, so the value matches.
-                                int num = aft.GetWinsCount();
+                                int wins = cricket.GetWinsCount();
                                 // Checks run from the highest threshold down, so a cricket past
                                 // Evolution2 only changes form and gets no talent step. Every path
                                 // here already has at least Evolution0 wins, from the check above.
-                                if (num >= QuQuSSR.Evolution2 && grd < 8)//蛐形态进化
+                                if (wins >= QuQuSSR.Evolution2 && grade < 8)//蛐形态进化
                                 {
-                                    System.Random ran = new Random();
-                                    int tym;
-                                    int typeId = Config.CricketParts.Instance[colNum].Level;
-                                    if (grd == 7)
+                                    System.Random random = new Random();
+                                    int formColorId;
+                                    int colorLevel = Config.CricketParts.Instance[colorId].Level;
+                                    if (grade == 7)
                                     {
                                         // At grade 7 the target row is picked by colour id 22 to
                                         // 27 instead of by Level. Any other colour gives colour id
                                         // 0.
-                                        switch (colNum)
+                                        switch (colorId)
                                         {
                                             case 22:
-                                                tym = finalLajiCricketArray[5][ran.Next(0, finalLajiCricketArray[5].Length)];
+                                                formColorId = formColorIds[5][random.Next(0, formColorIds[5].Length)];
                                                 break;
                                             case 23:
-                                                tym = finalLajiCricketArray[4][ran.Next(0, finalLajiCricketArray[4].Length)];
+                                                formColorId = formColorIds[4][random.Next(0, formColorIds[4].Length)];
                                                 break;
                                             case 24:
-                                                tym = finalLajiCricketArray[3][ran.Next(0, finalLajiCricketArray[3].Length)];
+                                                formColorId = formColorIds[3][random.Next(0, formColorIds[3].Length)];
                                                 break;
                                             case 25:
-                                                tym = finalLajiCricketArray[2][ran.Next(0, finalLajiCricketArray[2].Length)];
+                                                formColorId = formColorIds[2][random.Next(0, formColorIds[2].Length)];
                                                 break;
                                             case 26:
-                                                tym = finalLajiCricketArray[1][ran.Next(0, finalLajiCricketArray[1].Length)];
+                                                formColorId = formColorIds[1][random.Next(0, formColorIds[1].Length)];
                                                 break;
                                             case 27:
-                                                tym = finalLajiCricketArray[0][ran.Next(0, finalLajiCricketArray[0].Length)];
+                                                formColorId = formColorIds[0][random.Next(0, formColorIds[0].Length)];
                                                 break;
                                             default:
-                                                tym = 0;
+                                                formColorId = 0;
                                                 break;
                                         }
                                     }
                                     else
                                     {
-                                        // typeId indexes the six rows above, so the colour's Level
+                                        // colorLevel indexes the six rows above, so the colour's Level
                                         // must be 0 to 5.
-                                        tym = finalLajiCricketArray[typeId][ran.Next(0, finalLajiCricketArray[typeId].Length)];
+                                        formColorId = formColorIds[colorLevel][random.Next(0, formColorIds[colorLevel].Length)];
                                     }
                                     // The new form is created with part id 0 and only carries over
                                     // the record fields copied below.
-                                    ItemKey itm = DomainManager.Item.CreateCricket(context, (short)tym, (short)0);
-                                    newCricket = DomainManager.Item.GetElement_Crickets(itm.Id);
-                                    newCricket.SetAge(cfm.GetAge(), context);
-                                    newCricket.SetBestEnemyColorId(cfm.GetBestEnemyColorId(), context);
-                                    newCricket.SetBestEnemyPartId(cfm.GetBestEnemyPartId(), context);
-                                    newCricket.SetLossesCount(cfm.GetLossesCount(), context);
-                                    newCricket.SetModificationState(cfm.GetModificationState(), context);
-                                    newCricket.SetWinsCount(cfm.GetWinsCount(), context);
-                                    ItemKey itmrem = cfm.GetItemKey();
-                                    taiwu.RemoveInventoryItem(context, itmrem, 1, false, true);
-                                    taiwu.AddInventoryItem(context, itm, 1);
+                                    ItemKey newKey = DomainManager.Item.CreateCricket(context, (short)formColorId, (short)0);
+                                    newCricket = DomainManager.Item.GetElement_Crickets(newKey.Id);
+                                    newCricket.SetAge(current.GetAge(), context);
+                                    newCricket.SetBestEnemyColorId(current.GetBestEnemyColorId(), context);
+                                    newCricket.SetBestEnemyPartId(current.GetBestEnemyPartId(), context);
+                                    newCricket.SetLossesCount(current.GetLossesCount(), context);
+                                    newCricket.SetModificationState(current.GetModificationState(), context);
+                                    newCricket.SetWinsCount(current.GetWinsCount(), context);
+                                    ItemKey currentKey = current.GetItemKey();
+                                    taiwu.RemoveInventoryItem(context, currentKey, 1, false, true);
+                                    taiwu.AddInventoryItem(context, newKey, 1);
                                 }
-                                else if (grd < 7)
+                                else if (grade < 7)
                                 {
-                                    if (num >= QuQuSSR.Evolution1 && grd < 6)//蛐天赋进化
+                                    if (wins >= QuQuSSR.Evolution1 && grade < 6)//蛐天赋进化
                                     {
                                         // Any part below the top of its band jumps straight to the
                                         // band's top id.
-                                        if (prtNum >= 28 && prtNum <= 43)
+                                        if (partId >= 28 && partId <= 43)
                                         {
-                                            prtNum = 44;
+                                            partId = 44;
                                         }
-                                        else if (prtNum >= 46 && prtNum <= 61)
+                                        else if (partId >= 46 && partId <= 61)
                                         {
-                                            prtNum = 62;
+                                            partId = 62;
                                         }
-                                        else if (prtNum >= 64 && prtNum <= 79)
+                                        else if (partId >= 64 && partId <= 79)
                                         {
-                                            prtNum = 80;
+                                            partId = 80;
                                         }
                                     }
-                                    else if (num >= QuQuSSR.Evolution0 && grd < 3)//蛐升天赋
+                                    else if (wins >= QuQuSSR.Evolution0 && grade < 3)//蛐升天赋
                                     {
                                         // Below grade 3, parts in the lower nine of each band rise
                                         // to that band's tenth id.
-                                        if (prtNum >= 28 && prtNum <= 36)
+                                        if (partId >= 28 && partId <= 36)
                                         {
-                                            prtNum = 37;
+                                            partId = 37;
                                         }
-                                        else if (prtNum >= 46 && prtNum <= 54)
+                                        else if (partId >= 46 && partId <= 54)
                                         {
-                                            prtNum = 55;
+                                            partId = 55;
                                         }
-                                        else if (prtNum >= 64 && prtNum <= 72)
+                                        else if (partId >= 64 && partId <= 72)
                                         {
-                                            prtNum = 73;
+                                            partId = 73;
                                         }
                                     }
                                     // Unlike the level-up path, this always replaces the cricket,
-                                    // even when prtNum did not change.
-                                    ItemKey itm = DomainManager.Item.CreateCricket(context, (short)colNum, (short)prtNum);
-                                    newCricket = DomainManager.Item.GetElement_Crickets(itm.Id);
-                                    newCricket.SetAge(cfm.GetAge(), context);
-                                    newCricket.SetBestEnemyColorId(cfm.GetBestEnemyColorId(), context);
-                                    newCricket.SetBestEnemyPartId(cfm.GetBestEnemyPartId(), context);
-                                    newCricket.SetLossesCount(cfm.GetLossesCount(), context);
-                                    newCricket.SetModificationState(cfm.GetModificationState(), context);
-                                    newCricket.SetWinsCount(cfm.GetWinsCount(), context);
-                                    ItemKey itmrem = cfm.GetItemKey();
-                                    taiwu.RemoveInventoryItem(context, itmrem, 1, false, true);
-                                    taiwu.AddInventoryItem(context, itm, 1);
+                                    // even when partId did not change.
+                                    ItemKey newKey = DomainManager.Item.CreateCricket(context, (short)colorId, (short)partId);
+                                    newCricket = DomainManager.Item.GetElement_Crickets(newKey.Id);
+                                    newCricket.SetAge(current.GetAge(), context);
+                                    newCricket.SetBestEnemyColorId(current.GetBestEnemyColorId(), context);
+                                    newCricket.SetBestEnemyPartId(current.GetBestEnemyPartId(), context);
+                                    newCricket.SetLossesCount(current.GetLossesCount(), context);
+                                    newCricket.SetModificationState(current.GetModificationState(), context);
+                                    newCricket.SetWinsCount(current.GetWinsCount(), context);
+                                    ItemKey currentKey = current.GetItemKey();
+                                    taiwu.RemoveInventoryItem(context, currentKey, 1, false, true);
+                                    taiwu.AddInventoryItem(context, newKey, 1);
                                 }
                             }
                         }
