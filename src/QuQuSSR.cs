@@ -162,8 +162,7 @@ namespace QuQuSSR
                                         // Parts 82 to 105 repeat in threes. Offset 1 steps up only
                                         // above grade 3, offset 2 only above grade 4, and offset 0
                                         // never moves.
-                                        int offset = (partId - 81) % 3;
-                                        switch (offset)
+                                        switch ((partId - 81) % 3)
                                         {
                                             case 1:
                                                 if (grade > 3)
@@ -201,20 +200,10 @@ namespace QuQuSSR
                         {
                             if (cricket.GetGrade() - enemy.GetGrade() <= 2 && cricket.GetWinsCount() >= QuQuSSR.Evolution0)
                             {
-                                // This instance is always overwritten by one of the two branches
-                                // below.
-                                Cricket current = new Cricket();
                                 // If the level-up above already replaced the cricket, evolution
                                 // works from that new one and removes it rather than the original,
                                 // which has already left the inventory.
-                                if (newCricket != null)
-                                {
-                                    current = newCricket;
-                                }
-                                else
-                                {
-                                    current = cricket;
-                                }
+                                Cricket current = newCricket ?? cricket;
                                 int colorId = current.GetColorId();
                                 int partId = current.GetPartId();
                                 // Wins are read from the original cricket. Any replacement got the
@@ -225,9 +214,9 @@ namespace QuQuSSR
                                 // here already has at least Evolution0 wins, from the check above.
                                 if (wins >= QuQuSSR.Evolution2 && grade < 8)//蛐形态进化
                                 {
-                                    System.Random random = new Random();
+                                    Random random = new Random();
                                     int formColorId;
-                                    int colorLevel = Config.CricketParts.Instance[colorId].Level;
+                                    int colorLevel = CricketParts.Instance[colorId].Level;
                                     if (grade == 7)
                                     {
                                         // At grade 7 the target row is picked by colour id 22 to
@@ -266,7 +255,7 @@ namespace QuQuSSR
                                     }
                                     // The new form is created with part id 0 and only carries over
                                     // the record fields copied below.
-                                    ItemKey newKey = DomainManager.Item.CreateCricket(context, (short)formColorId, (short)0);
+                                    ItemKey newKey = DomainManager.Item.CreateCricket(context, (short)formColorId, 0);
                                     newCricket = DomainManager.Item.GetElement_Crickets(newKey.Id);
                                     newCricket.SetAge(current.GetAge(), context);
                                     newCricket.SetBestEnemyColorId(current.GetBestEnemyColorId(), context);
@@ -274,8 +263,7 @@ namespace QuQuSSR
                                     newCricket.SetLossesCount(current.GetLossesCount(), context);
                                     newCricket.SetModificationState(current.GetModificationState(), context);
                                     newCricket.SetWinsCount(current.GetWinsCount(), context);
-                                    ItemKey currentKey = current.GetItemKey();
-                                    taiwu.RemoveInventoryItem(context, currentKey, 1, false, true);
+                                    taiwu.RemoveInventoryItem(context, current.GetItemKey(), 1, false, true);
                                     taiwu.AddInventoryItem(context, newKey, 1);
                                 }
                                 else if (grade < 7)
@@ -324,8 +312,7 @@ namespace QuQuSSR
                                     newCricket.SetLossesCount(current.GetLossesCount(), context);
                                     newCricket.SetModificationState(current.GetModificationState(), context);
                                     newCricket.SetWinsCount(current.GetWinsCount(), context);
-                                    ItemKey currentKey = current.GetItemKey();
-                                    taiwu.RemoveInventoryItem(context, currentKey, 1, false, true);
+                                    taiwu.RemoveInventoryItem(context, current.GetItemKey(), 1, false, true);
                                     taiwu.AddInventoryItem(context, newKey, 1);
                                 }
                             }

@@ -55,10 +55,6 @@ namespace GameData.Domains.Item
         private int modificationState;
         private int winsCount;
 
-        public Cricket()
-        {
-        }
-
         internal Cricket(ItemKey itemKey, short colorId, short partId)
         {
             this.itemKey = itemKey;
