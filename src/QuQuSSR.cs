@@ -28,7 +28,7 @@ namespace QuQuSSR
         {
             // Returns min for num up to min and max for num from max, otherwise num. Clamp(140,
             // 139, 144) is 140 and Clamp(130, 139, 144) is 139.
-            return num < (min + 1) ? min : num > (max - 1) ? max : num;
+            return num <= min ? min : num >= max ? max : num;
         }
         public override void OnModSettingUpdate()
         {
